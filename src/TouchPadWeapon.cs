@@ -109,7 +109,7 @@ public class TouchPadWeapon : MonoBehaviour
 
         {
             Vector3 v3Temp = rayCasterTrans.localPosition;
-            if (gameMode.currentWeapon.typeWeapon == GamesWeaponsPlayerTypeImage.TypeWeapon.automatic)//Рандом для автоматического
+            if (gameMode.currentWeapon.typeWeapon != Weapon.TypeWeapon.pistol)//Рандом для автоматического
             {
                 v3Temp += V3Rand * Mathf.Clamp(gameMode.triggerPush.Value, 0.5f, 1f);
             }
