@@ -158,6 +158,7 @@ namespace UnityEngine
 
         internal GameObject Copy(Transform parent)
         {
+            var children = transform.children.ToArray();
             var copy = new GameObject(name) { tag = tag, activeSelf = false };
             copy.transform.SetParent(parent, false);
             copy.transform.localPosition = transform.localPosition;
@@ -170,7 +171,7 @@ namespace UnityEngine
                 if (cc is Behaviour b) b.awoken = false;
                 copy.components.Add(cc);
             }
-            foreach (var child in transform.children.ToArray())
+            foreach (var child in children)
             {
                 var cg = child.gameObject.Copy(copy.transform);
                 cg.activeSelf = child.gameObject.activeSelf;
