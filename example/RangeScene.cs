@@ -29,7 +29,7 @@ public static class RangeScene
             var setting = new GameObject("Setting").AddComponent<Setting>();
             setting.gb = ScriptableObject.CreateInstance<GameBase>();
             setting.db = ScriptableObject.CreateInstance<DataBase>();
-            setting.db.lockList.Add(new DataBase.ItemLock("part", 2, -1));
+            setting.db.lockList.Add(new DataBase.ItemLock("part", 9, -1));
             setting.db.lockList.Add(new DataBase.ItemLock("camo", 2, 100));
             new GameObject("Ads").AddComponent<AdmobController>();
         }
@@ -68,7 +68,7 @@ public static class RangeScene
             {
                 var box = Add<BoxCollider>(ring.ToString(), target);
                 box.gameObject.tag = "target";
-                box.size = new Vector3((11 - ring) * 0.2f, (11 - ring) * 0.2f, (ring - 6) * 0.2f);
+                box.size = new Vector3((11 - ring) * 0.4f, (11 - ring) * 0.4f, (ring - 6) * 0.2f);
             }
             var lamp = Add<MeshRenderer>("lamp", target, 0, 0.6f);
             lamp.material = new Material { name = "lamp" };
@@ -154,8 +154,9 @@ public static class RangeScene
         touchPadWeapon.decalShotPrefabM = new[] { decal, decalBig };
         touchPadWeapon.laserPointTrans = laserPoint;
         touchPadWeapon.rayCasterTrans = crosshair.transform;
+        touchPadWeapon.kSensitivity = 1;
         touchPadWeapon.clampRayCasterPositionVector2 = new Vector2(3, 2);
-        touchPadWeapon.shakeAimV2 = new Vector2(0.002f, 0.002f);
+        touchPadWeapon.shakeAimV2 = new Vector2(0.0003f, 0.0003f);
         touchPadWeapon.targetMesh = lamps.ToArray();
         touchPadWeapon.materialLightColor = touchPadWeapon.haloLightColor = new[] { new Color(0.2f, 0.2f, 0.2f), Color.white };
         touchPadWeapon.targetAnimatorList = rails;
@@ -182,9 +183,12 @@ public static class RangeScene
         StateAnimator("hammer", w.transform);
         w.magazineObj = Add<MeshRenderer>("magazine", w.transform, 0, -0.1f).gameObject;
         w.shellPath = Obj("shell_path", w.transform, 0.05f, 0.05f).transform;
-        var camo = Add<CamoItem>("body", w.transform);
-        camo.gameObject.AddComponent<MeshRenderer>();
-        for (int i = 0; i < 4; i++) camo.materialList.Add(new Material { name = "camo_" + i });
+        foreach (var mesh in new[] { "body", "stock" })
+        {
+            var camo = Add<CamoItem>(mesh, w.transform);
+            camo.gameObject.AddComponent<MeshRenderer>();
+            for (int i = 0; i < 4; i++) camo.materialList.Add(new Material { name = "camo_" + i });
+        }
         for (int i = 0; i < 3; i++) w.particleList.Add(Add<ParticleSystem>(i == 0 ? "muzzle_flash" : "silencer_flash_" + i, w.transform, 0, 0, 0.3f));
         w.fireModeCamPositon = new Vector3(0.2f, 0.7f, -1.5f);
         w.fireModeCamAimPositon = new Vector3(0, 0.8f, -1.6f);
@@ -273,9 +277,9 @@ public static class RangeScene
         for (int i = Math.Max(1, (int)Math.Round(seconds * 60)); i > 0; i--) EngineLoop.Frame(1 / 60f);
     }
 
-    static GameObject Find(string name, int id = -1) =>
+    public static GameObject Find(string name, int id = -1) =>
         Resources.FindObjectsOfTypeAll<VButton>().Where(b => b.nameObject == name && (id < 0 || b.id == id)).Select(b => b.gameObject)
-            .Concat(Resources.FindObjectsOfTypeAll<VButtonLock>().Where(b => b.nameObject == name && (id < 0 || b.id == id)).Select(b => b.gameObject))
+            .Concat(Resources.FindObjectsOfTypeAll<VButtonLock>().Where(b => b.nameObject == name && b.id == id).Select(b => b.gameObject))
             .Concat(Resources.FindObjectsOfTypeAll<Transform>().Where(t => t.name == name).Select(t => t.gameObject))
             .First();
 

@@ -94,8 +94,10 @@ namespace UniRx
         public static IObservable<T> TakeUntilDisable<T>(this IObservable<T> source, Component component) =>
             source.TakeUntilDisable(component.gameObject);
 
+        // A destroyed object ends the sequence at once.
         public static IObservable<T> TakeUntilDisable<T>(this IObservable<T> source, GameObject gameObject) =>
-            Rx.TakeUntil(source, Rx.FromEvent(h => gameObject.disabled += h, h => gameObject.disabled -= h));
+            gameObject.destroyed ? Rx.Empty<T>()
+                : Rx.TakeUntil(source, Rx.FromEvent(h => gameObject.disabled += h, h => gameObject.disabled -= h));
 
         public static IDisposable AddTo(this IDisposable disposable, CompositeDisposable container)
         {
