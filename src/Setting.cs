@@ -12,12 +12,6 @@ public class Setting : MonoBehaviour
 
     void Awake()
     {
-        if (Inst != null)
-        {
-            Destroy(gameObject);
-            return;
-        }
-
         Inst = this;
         DontDestroyOnLoad(gameObject);
     }

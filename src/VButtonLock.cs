@@ -56,7 +56,6 @@ public class VButtonLock : MonoBehaviour, IPointerClickHandler
     {
         Setting.Inst.ds.itemLockList.Add(new DataSave.ItemLock(NameObjId, false));
         Setting.Inst.SaveProgress();
-        VSound.Play("but_buy");
         OnEnable();
     }
 }

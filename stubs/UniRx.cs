@@ -23,12 +23,11 @@ namespace UniRx
         public IDisposable Subscribe(IObserver<T> observer) => subject.Subscribe(observer);
     }
 
-    public class CompositeDisposable : IDisposable
+    public class CompositeDisposable
     {
         readonly System.Reactive.Disposables.CompositeDisposable items = new System.Reactive.Disposables.CompositeDisposable();
         public void Add(IDisposable item) => items.Add(item);
         public void Clear() => items.Clear();
-        public void Dispose() => items.Dispose();
     }
 
     [Serializable]
@@ -59,8 +58,6 @@ namespace UniRx
             observer.OnNext(value);
             return changed.Subscribe(observer);
         }
-
-        public override string ToString() => value?.ToString();
     }
 
     [Serializable] public class IntReactiveProperty : ReactiveProperty<int> { }

@@ -16,7 +16,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t = 0)
         {
-            destroyList.Add((obj as GameObject ?? ((Component)obj).gameObject, Time.time + t));
+            destroyList.Add(((GameObject)obj, Time.time + t));
         }
 
         internal static void DestroyDue()
@@ -28,8 +28,7 @@ namespace UnityEngine
             }
         }
 
-        public static void DontDestroyOnLoad(Object obj) =>
-            (obj as GameObject ?? ((Component)obj).gameObject).dontDestroy = true;
+        public static void DontDestroyOnLoad(Object obj) => ((GameObject)obj).dontDestroy = true;
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
             GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
@@ -87,8 +86,6 @@ namespace UnityEngine
 
         public bool activeInHierarchy =>
             !destroyed && activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-
-        public GameObject gameObject => this;
 
         public GameObject(string name = "GameObject")
         {

@@ -42,21 +42,24 @@ namespace UnityEngine
         // Set by the host: the file that keeps the prefs between runs.
         public static string file = "player.prefs.json";
 
-        static Dictionary<string, string> Load() => File.Exists(file)
-            ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file))
-            : new Dictionary<string, string>();
+        static string loadedFile;
+        static Dictionary<string, string> prefs;
 
-        public static bool HasKey(string key) => Load().ContainsKey(key);
-        public static string GetString(string key, string defaultValue = "") => Load().GetValueOrDefault(key, defaultValue);
-
-        public static void SetString(string key, string value)
+        static Dictionary<string, string> Prefs
         {
-            var prefs = Load();
-            prefs[key] = value;
-            File.WriteAllText(file, JsonSerializer.Serialize(prefs));
+            get
+            {
+                if (loadedFile != file)
+                    prefs = File.Exists(loadedFile = file)
+                        ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file))
+                        : new Dictionary<string, string>();
+                return prefs;
+            }
         }
 
-        public static void Save() { }
+        public static string GetString(string key, string defaultValue = "") => Prefs.GetValueOrDefault(key, defaultValue);
+        public static void SetString(string key, string value) => Prefs[key] = value;
+        public static void Save() => File.WriteAllText(file, JsonSerializer.Serialize(Prefs));
     }
 
     public static class JsonUtility
