@@ -62,26 +62,26 @@ namespace DG.Tweening
     {
         static Tween To(float from, float to, float duration, Action<float> set) => DOVirtual.Float(from, to, duration, set);
 
+        static Tween To(Vector3 from, Vector3 to, float duration, Action<Vector3> set) =>
+            new Tween(duration, k => set(Vector3.Lerp(from, to, k)));
+
+        static Tween To(Color from, Color to, float duration, Action<Color> set) =>
+            new Tween(duration, k => set(Color.Lerp(from, to, k)));
+
         public static Tween DOFade(this CanvasGroup target, float endValue, float duration) =>
             To(target.alpha, endValue, duration, v => target.alpha = v);
 
         public static Tween DOFieldOfView(this Camera target, float endValue, float duration) =>
             To(target.fieldOfView, endValue, duration, v => target.fieldOfView = v);
 
-        public static Tween DOMove(this Transform target, Vector3 endValue, float duration)
-        {
-            var start = target.position;
-            return new Tween(duration, k => target.position = Vector3.Lerp(start, endValue, k));
-        }
+        public static Tween DOMove(this Transform target, Vector3 endValue, float duration) =>
+            To(target.position, endValue, duration, v => target.position = v);
 
         public static Tween DOMoveZ(this Transform target, float endValue, float duration) =>
             To(target.position.z, endValue, duration, v => target.position = new Vector3(target.position.x, target.position.y, v));
 
-        public static Tween DOLocalMove(this Transform target, Vector3 endValue, float duration)
-        {
-            var start = target.localPosition;
-            return new Tween(duration, k => target.localPosition = Vector3.Lerp(start, endValue, k));
-        }
+        public static Tween DOLocalMove(this Transform target, Vector3 endValue, float duration) =>
+            To(target.localPosition, endValue, duration, v => target.localPosition = v);
 
         public static Tween DORotateQuaternion(this Transform target, Quaternion endValue, float duration)
         {
@@ -92,16 +92,10 @@ namespace DG.Tweening
         public static Tween DOLookAt(this Transform target, Vector3 towards, float duration) =>
             target.DORotateQuaternion(Quaternion.LookRotation(towards - target.position), duration);
 
-        public static Tween DOColor(this Material target, Color endValue, float duration)
-        {
-            var start = target.color;
-            return new Tween(duration, k => target.color = Color.Lerp(start, endValue, k));
-        }
+        public static Tween DOColor(this Material target, Color endValue, float duration) =>
+            To(target.color, endValue, duration, c => target.color = c);
 
-        public static Tween DOColor(this Light target, Color endValue, float duration)
-        {
-            var start = target.color;
-            return new Tween(duration, k => target.color = Color.Lerp(start, endValue, k));
-        }
+        public static Tween DOColor(this Light target, Color endValue, float duration) =>
+            To(target.color, endValue, duration, c => target.color = c);
     }
 }
