@@ -52,7 +52,7 @@ public static class RangeScene
         var twirl = mainCam.gameObject.AddComponent<Twirl>();
         twirl.enabled = false;
         var weaponCam = Add<Camera>("Weapon Camera", root, 0, 1, -2);
-        var crosshair = Add<SpriteRenderer>("crosshair", Obj("aim", weaponCam.transform, 0, 0, 2).transform);
+        var crosshair = Add<SpriteRenderer>("crosshair", Obj("aim", root, 0, 1, 0).transform);
         var laserPoint = Obj("laser_point", crosshair.transform, active: false).transform;
 
         // Targets on rails before a back wall; rings nearer the centre stand out further.
@@ -192,7 +192,8 @@ public static class RangeScene
         for (int i = 0; i < 3; i++) w.particleList.Add(Add<ParticleSystem>(i == 0 ? "muzzle_flash" : "silencer_flash_" + i, w.transform, 0, 0, 0.3f));
         w.fireModeCamPositon = new Vector3(0.2f, 0.7f, -1.5f);
         w.fireModeCamAimPositon = new Vector3(0, 0.8f, -1.6f);
-        w.offsetCamAim = w.offsetAim = new[] { new Vector3(0, -0.05f, 0), new Vector3(0, -0.07f, 0), new Vector3(0, -0.06f, 0) };
+        w.offsetCamAim = new Vector3[3];
+        w.offsetAim = new[] { new Vector3(0, -0.05f, 0), new Vector3(0, -0.07f, 0), new Vector3(0, -0.06f, 0) };
         var ironSight = Obj("iron_sight", w.transform).transform;
         foreach (var (group, id) in partsOfWeapon)
         {
