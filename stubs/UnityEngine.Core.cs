@@ -168,11 +168,7 @@ namespace UnityEngine
                 if (cc is Behaviour b) b.awoken = false;
                 copy.components.Add(cc);
             }
-            foreach (var child in children)
-            {
-                var cg = child.gameObject.Copy(copy.transform);
-                cg.activeSelf = child.gameObject.activeSelf;
-            }
+            foreach (var child in children) child.gameObject.Copy(copy.transform);
             copy.activeSelf = activeSelf;
             return copy;
         }
