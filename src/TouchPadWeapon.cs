@@ -92,7 +92,7 @@ public class TouchPadWeapon : MonoBehaviour
             }
             if (!isAim.Value)
             {
-                trans.DOLookAt(hit.point, 0.1f);
+                trans.DOLookAt(hit.collider != null ? hit.point : rayCasterTrans.position + (rayCasterTrans.position - camWeapon.transform.position) * 100f, 0.1f);
             }
             else
             {
@@ -310,8 +310,7 @@ public class TouchPadWeapon : MonoBehaviour
                         VStateAnimator.PlayAnima("target_right", 0.3f, 1, 0f, from: false);
                         ColliderSwitch(targetAnimatorList[2].gameObject, true);
                     }
-                    cd.Clear();
-                });
+                }).AddTo(cd);
             }
         });
 

@@ -237,6 +237,11 @@ public class JobTests : RangeTest
         Wait(1);
         Assert.Equal(tpw.fieldOfView, tpw.camWeapon.fieldOfView, 3);
         Assert.True(Active("aim_off"));
+        foreach (var box in Object.FindObjectsOfType<BoxCollider>()) box.enabled = false;
+        RangeScene.Drag("touch_pad_weapon", 30, 0);
+        Wait(1);
+        var ray = (tpw.rayCasterTrans.position - tpw.camWeapon.transform.position).normalized;
+        Assert.Equal(ray.x, tpw.trans.forward.x, 1);
     }
 
     [Fact]
@@ -256,6 +261,9 @@ public class JobTests : RangeTest
         Assert.Equal(0, Up());
         Wait(1);
         Assert.Equal(1, Up());
+        Wait(0.5f);
+        for (int i = 0; i < 8; i++, Wait(3))
+            Assert.All(tpw.targetAnimatorList, t => Assert.Equal(1, t.stateValue.Value, 3));
         Click("target_setting");
         Click("back_target_setting");
         Assert.False(Active("back_target_setting"));
@@ -264,6 +272,14 @@ public class JobTests : RangeTest
         Click("target_mode", 0);
         Assert.Equal(3, Up());
         Assert.False(tpw.isMoveTarget);
+        var mines = RangeScene.Find("target").GetComponent<VStateAnimator>().stateValue;
+        float path = mines.Value;
+        Click("target_setting");
+        Click("target_mode", 2);
+        Click("target_setting");
+        Click("target_mode", 1);
+        Wait(2);
+        Assert.Equal(path, mines.Value);
     }
 
     [Fact]
