@@ -25,7 +25,7 @@ public class TouchPadWeapon : MonoBehaviour
 
     public Vector3 camPositon;
 
-    private float timeerAim = 0.5f;
+    private float timerAim = 0.5f;
 
     public Vector2 shakeAimV2;//Тряска в прицеле
     [Header("Параметры")]
@@ -58,7 +58,6 @@ public class TouchPadWeapon : MonoBehaviour
         {
             image = GetComponent<Image>();
         }
-        Single tDown = 0;
         if (gameMode.isEditMode.Value)
         {
             return;
@@ -75,7 +74,6 @@ public class TouchPadWeapon : MonoBehaviour
         //ДАТИЧИК ДРОГГА 
         image.OnDragAsObservable().TakeUntilDisable(this).Subscribe(e =>
         {
-            tDown = Time.time;
             pointV3 = cam.ScreenToWorldPoint(e.position);//текущая позиция пальца
             deltaDragV3 = pointV3 - dragPointV3;//Получаем отклонение
             deltaDragV3 = new Vector3(deltaDragV3.x, deltaDragV3.y, 0) * kSensitivity;
@@ -88,7 +86,7 @@ public class TouchPadWeapon : MonoBehaviour
             RaycastHit hit;
             if (Physics.Raycast(rayCasterTrans.position, rayCasterTrans.position - camWeapon.transform.position, out hit))//проверка H помех
             {
-                laserPointTrans.localScale = Vector3.one * ((Mathf.Clamp01(70 / hit.distance)));
+                laserPointTrans.localScale = Vector3.one * Mathf.Clamp01(70 / hit.distance);
             }
             if (!isAim.Value)
             {
@@ -100,10 +98,10 @@ public class TouchPadWeapon : MonoBehaviour
             }
         });
         //Тряска
-        Vector3 V3Rand = new Vector3(UnityEngine.Random.Range(-shakeAimV2.x, shakeAimV2.x), UnityEngine.Random.Range(-shakeAimV2.y, shakeAimV2.y));
+        Vector3 v3Rand = new Vector3(UnityEngine.Random.Range(-shakeAimV2.x, shakeAimV2.x), UnityEngine.Random.Range(-shakeAimV2.y, shakeAimV2.y));
         Observable.Interval(TimeSpan.FromSeconds(0.5f)).TakeUntilDisable(this).Subscribe(_ =>
         {
-            V3Rand = new Vector3(UnityEngine.Random.Range(-shakeAimV2.x, shakeAimV2.x), UnityEngine.Random.Range(-shakeAimV2.y, shakeAimV2.y));
+            v3Rand = new Vector3(UnityEngine.Random.Range(-shakeAimV2.x, shakeAimV2.x), UnityEngine.Random.Range(-shakeAimV2.y, shakeAimV2.y));
         });
         Observable.EveryUpdate().TakeUntilDisable(this).Subscribe(_ =>
 
@@ -111,17 +109,17 @@ public class TouchPadWeapon : MonoBehaviour
             Vector3 v3Temp = rayCasterTrans.localPosition;
             if (gameMode.currentWeapon.typeWeapon != Weapon.TypeWeapon.pistol)//Рандом для автоматического
             {
-                v3Temp += V3Rand * Mathf.Clamp(gameMode.triggerPush.Value, 0.5f, 1f);
+                v3Temp += v3Rand * Mathf.Clamp(gameMode.triggerPush.Value, 0.5f, 1f);
             }
             else//Рандом для пистолета
             {
-                v3Temp += V3Rand * (gameMode.isTrigger.Value ? 2.5f : 0.5f);
+                v3Temp += v3Rand * (gameMode.isTrigger.Value ? 2.5f : 0.5f);
             }
             rayCasterTrans.localPosition = SetClampPosition(v3Temp, clampRayCasterPositionVector2);
             if (isAim.Value)//прицел
             {
-                timeerAim -= Time.deltaTime;
-                if (timeerAim > 0f)
+                timerAim -= Time.deltaTime;
+                if (timerAim > 0f)
                 {
                     camWeapon.transform.position = Vector3.Lerp(camWeapon.transform.position, new Vector3(rayCasterTrans.position.x, rayCasterTrans.position.y, camWeapon.transform.position.z) +
                        gameMode.currentWeapon.offsetCamAim[gameMode.numEquipScope.Value], Time.deltaTime * 10f);
@@ -176,7 +174,7 @@ public class TouchPadWeapon : MonoBehaviour
         gameMode.isLaser.TakeUntilDisable(this).Subscribe(b =>
         {
             laserPointTrans.gameObject.SetActive(b);
-            laserPointTrans.parent.GetComponent<SpriteRenderer>().enabled = b == false && isAim.Value == false; ;
+            laserPointTrans.parent.GetComponent<SpriteRenderer>().enabled = b == false && isAim.Value == false;
         });
 
         //Кнопка прицел
@@ -196,7 +194,7 @@ public class TouchPadWeapon : MonoBehaviour
             }
             laserPointTrans.parent.GetComponent<SpriteRenderer>().enabled = b == false && gameMode.isLaser.Value == false;
             float t = 0.5f;
-            timeerAim = 0.5f;
+            timerAim = 0.5f;
             camWeapon.DOFieldOfView(b ? fieldOfViewAim : fieldOfView, t);
             if (!b)
             {
@@ -251,8 +249,7 @@ public class TouchPadWeapon : MonoBehaviour
                 TargetShowHide();
                 for (int i = 0; i < targetAnimatorList.Count; i++)
                 {
-                    int ii = i;
-                    targetAnimatorList[ii].TweenAnimator(0.5f, targetAnimatorList[ii].stateValue.Value, 0.5f, from: true);
+                    targetAnimatorList[i].TweenAnimator(0.5f, targetAnimatorList[i].stateValue.Value, 0.5f, from: true);
 
                 }
             }
