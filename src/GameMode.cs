@@ -281,8 +281,8 @@ public class GameMode : MonoBehaviour
 
         VButtonLock.onClickLockButton.Where(x => x.nameObject == "part").TakeUntilDisable(this).Subscribe(x =>
         {
-            var saveData = Setting.Inst;
-            var ds = saveData.ds;
+            var setting = Setting.Inst;
+            var ds = setting.ds;
             // x.id is an index into partList, and 0 clears every part of this weapon.
             if (x.id == 0)
             {
@@ -290,7 +290,7 @@ public class GameMode : MonoBehaviour
 
                 VSound.Play("atch_mount_02");
             }
-            else if (ds.partEquipLis[saveData.gb.choose].numEquipPart.Any(v => v == x.id))
+            else if (ds.partEquipLis[setting.gb.choose].numEquipPart.Any(v => v == x.id))
             {
                 ds.partEquipLis[Setting.Inst.gb.choose].numEquipPart.Remove(x.id);
 
@@ -309,9 +309,9 @@ public class GameMode : MonoBehaviour
                 
                 for (int i = 0; i < delList.Count; i++)
                 {
-                    if (ds.partEquipLis[saveData.gb.choose].numEquipPart.Any(v => v == delList[i]))
+                    if (ds.partEquipLis[setting.gb.choose].numEquipPart.Any(v => v == delList[i]))
                     {
-                        ds.partEquipLis[saveData.gb.choose].numEquipPart.Remove(delList[i]);
+                        ds.partEquipLis[setting.gb.choose].numEquipPart.Remove(delList[i]);
                     }
                 }
                 
@@ -690,18 +690,18 @@ public class GameMode : MonoBehaviour
 
     void SpawnShell()
     {
-        var coin = VLab.spawnObj(shellObj, currentWeapon.shellPath);
-        coin.transform.SetParent(null);
+        var shell = VLab.spawnObj(shellObj, currentWeapon.shellPath);
+        shell.transform.SetParent(null);
         if (currentWeapon.typeWeapon == Weapon.TypeWeapon.pistol)
         {
-            VLab.findChildObj(coin.transform, "shell_handgun_2").SetActive(true);
+            VLab.findChildObj(shell.transform, "shell_handgun_2").SetActive(true);
         }
         else
         {
-            VLab.findChildObj(coin.transform, "shell_rifle_2").SetActive(true);
+            VLab.findChildObj(shell.transform, "shell_rifle_2").SetActive(true);
         }
 
-        var rb = coin.GetComponent<Rigidbody>();
+        var rb = shell.GetComponent<Rigidbody>();
         if (currentWeapon.typeWeapon == Weapon.TypeWeapon.pistol)
         {
             rb.velocity = Vector3.up * Random.Range(25f, 50f) + Vector3.right * Random.Range(0f, 20f) +
@@ -720,7 +720,7 @@ public class GameMode : MonoBehaviour
 
         rb.angularVelocity = new Vector3(Random.Range(-10f, 10f), Random.Range(-10f, 10f), Random.Range(-10f, 10f));
 
-        Destroy(coin, 5);
+        Destroy(shell, 5);
     }
 
     void SetStart()
@@ -813,7 +813,6 @@ public class GameMode : MonoBehaviour
 
     public void EquipParts()
     {
-        var saveData = Setting.Inst.ds;
         foreach (var p in currentWeapon.partsList)
         {
             p.mainObj.SetActive(IsEquipPart(p.groupPart, p.id));
